@@ -38,7 +38,7 @@ public class TeamGameStat
     /// <summary>
     /// The mode argument is not used; players are read with Client.Instance.InGameMode instead.
     /// </summary>
-    public TeamGameStat(Dictionary<string, object> dict, Ixvirex.Moba.GameMode mode)
+    public TeamGameStat(Dictionary<string, object> dict, GameMode mode)
     {
         // 隊伍分數
         TeamScore = new Dictionary<int, int>();

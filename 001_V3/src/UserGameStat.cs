@@ -440,10 +440,8 @@ public class UserGameStat
     /// </summary>
     public override string ToString()
     {
-        // The assist placeholder prints mKillCount, so every label after kill refers to the field
-        // shifted one place.
         return string.Format("kill: {0}, assist: {1}, cap: {2}, dmg: {3}, base: {4}, score: {5}, G-Money: {6}, expGain: {7}, curExp: {8}, curLv.: {9}",
-            mKillCount, mKillCount, mFirstBloodPointCount, mRevengeCount, mSpKillCount, mScore, mGMoney, mExpGain, mCurrentExp, mCurrentLevel);
+            mKillCount, mAssistCount, mFirstBloodPointCount, mRevengeCount, mSpKillCount, mScore, mGMoney, mExpGain, mCurrentExp, mCurrentLevel);
     }
 
     /// <summary>

@@ -1,0 +1,34 @@
+// The start: does Unity's part for one screen and prints what it shows.
+// dotnet run --project example -- <screen> <input.json>
+using System;
+using System.IO;
+using LitJson;
+using UnityEngine;
+
+static class Program
+{
+    static int Main(string[] args)
+    {
+        if (args.Length < 2)
+        {
+            Console.Error.WriteLine("usage: <screen> <input.json>; screens: charge, android");
+            return 2;
+        }
+        string path = args[1];
+        switch (args[0])
+        {
+            case "charge": ChargeExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
+            case "android": AndroidExample.Run(path); break;
+            default: Console.Error.WriteLine("unknown screen " + args[0]); return 2;
+        }
+        return 0;
+    }
+
+    /// <summary>Starts the server stand-in with the input's scenario and the scene's Socket object.</summary>
+    public static GameServer StartServer(JsonData input)
+    {
+        var server = new GameServer(input["scenario"].ToJson());
+        new GameObject("Socket").AddComponent<Socket>();
+        return server;
+    }
+}
