@@ -163,6 +163,16 @@ public class Client
                 SessionInfo.Level = msg.GetIntValue("level", SessionInfo.Level);
                 if (OnLobbyExp2LvReward != null) OnLobbyExp2LvReward(SessionInfo.Level, msg.GetListValue("exp"), msg.GetListValue("reward"), msg.GetIntValue("level_up") == 1);
                 break;
+            case "match_players":
+            case "battle_stats":
+            case "team_hp":
+            case "game_end":
+            case "tank_destroyed":
+            case "reborn_info":
+            case "sub_weapon_amount":
+            case "pay_to_reborn_result":
+                GameFlowMgr.Instance.Receive(msg.GetStringValue("cmd"), msg);
+                break;
             default:
                 DebugHelper.LogError("Unknown server command: " + msg.GetStringValue("cmd"));
                 break;

@@ -8,7 +8,7 @@ public static class GoogleTracker
 
     public static void LogScreen(string screen) { Sent.Add("screen " + screen); }
     public static void PlayModeEvent(string type, string value) { Sent.Add("mode " + type + " " + value); }
-    public static void ImmediatelyReviveEvent(string value) { Sent.Add("revive " + value); }
+    public static void ImmediatelyReviveEvent(string type, string value) { Sent.Add("revive " + type + " " + value); }
     public static void TransactionAction(string id, string affiliation, double revenue, string currency, double tax = 0, double shipping = 0)
     {
         Sent.Add(string.Format("transaction {0} {1} {2} {3}", id, affiliation, revenue, currency));

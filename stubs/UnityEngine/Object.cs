@@ -80,6 +80,8 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(Transform) || type == typeof(RectTransform)) return transform;
+            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(r.Type) == null) AddComponent(r.Type);
             var c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;
             components.Add(c);

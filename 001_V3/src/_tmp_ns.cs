@@ -1,0 +1,1 @@
+namespace Ixvirex.Tank.UI.V3 { }
