@@ -1,1 +1,0 @@
-namespace Ixvirex.Tank.UI.V3 { }
