@@ -26,6 +26,7 @@ public class GameFlowMgr : MonoSingleton<GameFlowMgr>
         {
             case "match_players":
                 MainGame.InGameMode = Client.Instance.InGameMode = (GameMode)msg.GetIntValue("game_mode");
+                Client.Instance.InGameType = (GameType)msg.GetIntValue("game_type");
                 NetworkFooBehaviour.SetPlayers(msg.GetListValue("players"));
                 break;
             case "battle_stats":

@@ -137,6 +137,7 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
     }
     public void InitRespawnItems()
     {
+        RemoveListenerForSelectTank();
         this.mItemList = new System.Collections.Generic.List<U_RespawnItem>();
         SubWeaponInfo2[] subWeapons = Client.Instance.PlayerInfo.SubWeapons;
         int num = subWeapons.Length;
