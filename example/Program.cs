@@ -19,6 +19,7 @@ static class Program
         {
             case "charge": ChargeExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             case "android": AndroidExample.Run(path); break;
+            case "personal": PersonalExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             default: Console.Error.WriteLine("unknown screen " + args[0]); return 2;
         }
         return 0;
