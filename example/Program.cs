@@ -21,6 +21,7 @@ static class Program
             case "android": AndroidExample.Run(path); break;
             case "banner": BannerExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             case "respawn": RespawnExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
+            case "personal": PersonalExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             default: Console.Error.WriteLine("unknown screen " + args[0]); return 2;
         }
         return 0;
