@@ -117,4 +117,19 @@ public class UIWaitingOpenManager : MonoSingleton<UIWaitingOpenManager>
         mStartCheck = true;
         CheckUIOpen();
     }
+
+    /// <summary>The processes that can hold the waiting slot, named as their UI types.</summary>
+    public enum ProcessType { TeachManager }
+
+    /// <summary>Opens the next waiting UI, if none is open.</summary>
+    public void StartCheck()
+    {
+        CheckUIOpen();
+    }
+
+    /// <summary>Whether the UI open now is the given process.</summary>
+    public bool IsProcessExecuting(ProcessType type)
+    {
+        return mIsUIOpenning && mOpenningUIType.Name == type.ToString();
+    }
 }

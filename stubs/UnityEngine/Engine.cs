@@ -127,9 +127,11 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);
-                foreach (var c in go.components.ToList()) DestroyNow(c);
+                // The Transform goes with its object (destroying it alone would destroy the object).
+                foreach (var c in go.components.ToList()) if (!(c is Transform)) DestroyNow(c);
                 if (go.transform.parentT != null) go.transform.parentT.children.Remove(go.transform);
                 roots.Remove(go);
+                go.transform.destroyed = true;
                 go.destroyed = true;
             }
             else if (obj is Transform t) DestroyNow(t.gameObject);

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using WaitingProcessManager = UIWaitingOpenManager;
 
 namespace Ixvirex.Tank.UI.V3
 {
@@ -300,7 +301,7 @@ namespace Ixvirex.Tank.UI.V3
             OpenInitial(true);
 
             if (isPush == true && !MonoSingleton<WaitingProcessManager>.Instance.IsProcessExecuting(WaitingProcessManager.ProcessType.TeachManager))
-                MonoSingleton<WaitingProcessManager>.Instance.OnCloseUI();
+                WaitingProcessManager.OnCloseUI();
         }
         public void ClosePopUI()
         {
@@ -872,7 +873,7 @@ namespace Ixvirex.Tank.UI.V3
 
         void Instance_OnLootGameStatus(int returnCode, Dictionary<string, object> dic, string errMsg)
         {
-            if (!IsOpen || !mIndexArr.Contains(((int)GameMode.LootMode).ToString()))
+            if (!IsOpen || Array.IndexOf(Client.Instance.LobbyModeArrData.Length > 0 ? Client.Instance.LobbyModeArrData : DEFAULT_MODE_ARR, ((int)GameMode.LootMode).ToString()) < 0)
             {
                 return;
             }
