@@ -22,6 +22,7 @@ static class Program
             case "banner": BannerExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             case "respawn": RespawnExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             case "personal": PersonalExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
+            case "lobby": LobbyExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             default: Console.Error.WriteLine("unknown screen " + args[0]); return 2;
         }
         return 0;
