@@ -51,24 +51,14 @@ public static class CheckUIUnlock
     }
 }
 
-/// <summary>
-/// The hidden debug window: each carousel swipe enters a code (587 right, 97 left); the swipes
-/// right, right, left, left unlock it.
-/// </summary>
+/// <summary>The hidden debug window's unlock code: each carousel swipe enters a number.</summary>
 public static class DebugWindow
 {
-    private static readonly int[] UNLOCK_CMDS = { 587, 587, 97, 97 };
-    private static readonly List<int> mCmds = new List<int>();
-    public static bool Unlocked;
+    public static readonly List<int> Cmds = new List<int>();
 
     public static void UnLockCmd(int cmd)
     {
-        mCmds.Add(cmd);
-        if (mCmds.Count > UNLOCK_CMDS.Length)
-        {
-            mCmds.RemoveAt(0);
-        }
-        Unlocked |= string.Join(",", mCmds) == string.Join(",", UNLOCK_CMDS);
+        Cmds.Add(cmd);
     }
 }
 
