@@ -11,7 +11,7 @@ static class Program
     {
         if (args.Length < 2)
         {
-            Console.Error.WriteLine("usage: <screen> <input.json>; screens: charge, android");
+            Console.Error.WriteLine("usage: <screen> <input.json>; screens: charge, android, result");
             return 2;
         }
         string path = args[1];
@@ -19,6 +19,7 @@ static class Program
         {
             case "charge": ChargeExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             case "android": AndroidExample.Run(path); break;
+            case "result": ResultExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             default: Console.Error.WriteLine("unknown screen " + args[0]); return 2;
         }
         return 0;

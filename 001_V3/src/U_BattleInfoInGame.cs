@@ -52,4 +52,22 @@ public class U_BattleInfoInGame : UGUISingleton<U_BattleInfoInGame>
     {
         IsVisible = false;
     }
+
+    /// <summary>The board comes back over the result, and goes again when the result moves on.</summary>
+    public static void FadeIn()
+    {
+        if (Instance != null) Instance.IsVisible = true;
+    }
+
+    public static void FadeOut()
+    {
+        if (Instance != null) Instance.IsVisible = false;
+    }
+
+    /// <summary>The local player's row shows its best-score mark.</summary>
+    public static void PlayBestScore()
+    {
+        var mine = U_BattleInfoBase.TotalList.Find(d => d.IsHighLight);
+        if (mine != null && mine.Callback != null) mine.Callback();
+    }
 }

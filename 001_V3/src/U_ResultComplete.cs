@@ -287,6 +287,8 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>
         // RecordVideoMgr outlive this object.
         Client.Instance.OnSessionStatus += TeamGameStatBtnShow;
         Client.Instance.OnLeaveRoom += Instance_OnLeaveRoom;
+        Client.Instance.OnGameStat += OpenGameTeamStatUI;
+        Client.Instance.OnUserGameStat += OpenGameStatUI;
         TweenGroup_ScoreShow.TweenCompleted += TweenGroup_ScoreShow_TweenCompleted;
 
         RecordVideoMgr.ShareNotify += OnShareNotify;

@@ -127,9 +127,11 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);
-                foreach (var c in go.components.ToList()) DestroyNow(c);
+                // The Transform goes with its object (destroying it alone would destroy the object).
+                foreach (var c in go.components.ToList()) if (!(c is Transform)) DestroyNow(c);
                 if (go.transform.parentT != null) go.transform.parentT.children.Remove(go.transform);
                 roots.Remove(go);
+                go.transform.destroyed = true;
                 go.destroyed = true;
             }
             else if (obj is Transform t) DestroyNow(t.gameObject);
@@ -209,6 +211,8 @@ namespace UnityEngine
                 {
                     if (f.IsInitOnly && f.DeclaringType.Namespace == "UnityEngine") continue;
                     if (f.FieldType.IsSubclassOf(typeof(Delegate)) || f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))) continue;
+                    // A UI event's listeners added at run time stay with their own object, as in Unity.
+                    if (typeof(Events.UnityEvent).IsAssignableFrom(f.FieldType)) continue;
                     f.SetValue(dst, Remap(f.GetValue(src), map));
                 }
             }
