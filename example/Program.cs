@@ -23,6 +23,7 @@ static class Program
             case "respawn": RespawnExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             case "personal": PersonalExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             case "lobby": LobbyExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
+            case "result": ResultExample.Run(JsonMapper.ToObject(File.ReadAllText(path))); break;
             default: Console.Error.WriteLine("unknown screen " + args[0]); return 2;
         }
         return 0;

@@ -211,6 +211,8 @@ namespace UnityEngine
                 {
                     if (f.IsInitOnly && f.DeclaringType.Namespace == "UnityEngine") continue;
                     if (f.FieldType.IsSubclassOf(typeof(Delegate)) || f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute))) continue;
+                    // A UI event's listeners added at run time stay with their own object, as in Unity.
+                    if (typeof(Events.UnityEvent).IsAssignableFrom(f.FieldType)) continue;
                     f.SetValue(dst, Remap(f.GetValue(src), map));
                 }
             }
