@@ -8,7 +8,6 @@ using Xunit;
 public class ResultTests
 {
     const string Session = @"{""cmd"":""session"",""account"":""A"",""level"":12}";
-    const string GameEnd = @"{""cmd"":""game_end""}";
     const string MyStat = @"""A"":{""stat1"":4,""score"":[300,20,0],""gmoney"":[480,20,60],""fuel"":5,""have_rob"":3,""exp_info"":[260,40,900,13,0,[[1000,1000],[150,1200]],0],""lv_up_reward_arr"":[13,[[""inf010"",5]]]}";
 
     /// <summary>A, B on team 1 and C, D on team 2 (or each alone in melee), with their battle stats.</summary>
@@ -21,7 +20,8 @@ public class ResultTests
         var stats = Enumerable.Range(0, 4).Select(i => string.Format(@"{{""account"":""{0}"",""team"":{1},""score"":{2},""kills"":{3},""deaths"":{4},""gave_damage"":{5}}}",
             (char)('A' + i), mode == 1 ? i + 1 : i / 2 + 1, score[i], kills[i], deaths[i], 1000 * (4 - i)));
         return new[] { Session, @"{""cmd"":""match_players"",""game_mode"":" + mode + @",""players"":[" + string.Join(",", players) + "]}",
-            @"{""cmd"":""battle_stats"",""players"":[" + string.Join(",", stats) + "]}", GameEnd };
+            @"{""cmd"":""battle_stats"",""players"":[" + string.Join(",", stats) + "]}",
+            @"{""cmd"":""game_end""}", @"{""cmd"":""session_status"",""result"":1}" };
     }
 
     static string Stat(string scores, string extra = @",""can_invite"":{}")
@@ -60,7 +60,7 @@ public class ResultTests
     [Fact]
     public void TeamResultThroughTheServerShowsTheTablesThenTheStatsAndRejoins()
     {
-        var opening = Match(0).Concat(new[] { @"{""cmd"":""session_status"",""result"":1}", Stat(@",""team_score"":{""1"":3,""2"":1}") });
+        var opening = Match(0).Concat(new[] { Stat(@",""team_score"":{""1"":3,""2"":1}") });
         using (var server = new GameServer(@"{""opening"":[" + string.Join(",", opening) + @"],""answers"":{""auto_join"":[{""cmd"":""auto_join"",""result"":1}]}}"))
         {
             Open();

@@ -8,8 +8,8 @@ public partial class U_MyPerformancePanel
     /// <summary>
     /// Adds one row per mission, in the server's order. A completed row plays its tween and reports
     /// back (LootGamePerformanceTweenCompleted); its crystal bonus then flies from the row to the
-    /// crystal zone and the bonus counter counts up once it lands, before the next row comes. The
-    /// bonus total shows last.
+    /// crystal zone, and once it lands the bonus counter counts up by it before the next row comes.
+    /// The bonus total shows last.
     /// </summary>
     private IEnumerator ShowAddCrystalBonus(UserGameStat.LootGameModeStat loot)
     {
@@ -31,30 +31,28 @@ public partial class U_MyPerformancePanel
                 yield return null;
             }
 
+            if (UGUISingleton<U_LootGameCrystalBonus>.Instance == null)
+            {
+                uGUITools.AddPrefab(RectTrans, LootGamePanel.CrystalBonusPrefab);
+            }
+            mShowAddNumEffectFinal = false;
+            UGUISingleton<U_LootGameCrystalBonus>.Instance.OnTweenCompleted = () => mShowAddNumEffectFinal = true;
+            UGUISingleton<U_LootGameCrystalBonus>.Instance.MoveToTarget(item.BonusTargetTrans, LootGamePanel.CrystalZone.RectTrans, mission.Score);
+            while (!mShowAddNumEffectFinal)
+            {
+                yield return null;
+            }
+
             if (!mCrystalBonusShow)
             {
                 mCrystalBonusShow = true;
                 uGUITools.SetActive(LootGamePanel.CrystalBonusNum, true);
             }
-            if (UGUISingleton<U_LootGameCrystalBonus>.Instance == null)
-            {
-                uGUITools.AddPrefab(RectTrans, LootGamePanel.CrystalBonusPrefab);
-            }
-            var countUp = Get(LootGamePanel.CrystalBonusNum, total, total + mission.Score);
-            mShowAddNumEffectFinal = false;
-            UGUISingleton<U_LootGameCrystalBonus>.Instance.OnTweenCompleted = () =>
-            {
-                countUp();
-                mShowAddNumEffectFinal = true;
-            };
-            UGUISingleton<U_LootGameCrystalBonus>.Instance.MoveToTarget(item.BonusTargetTrans, LootGamePanel.CrystalZone.RectTrans, mission.Score);
+            yield return ShowAddEffect(LootGamePanel.CrystalBonusNum, total, total + mission.Score, true, true);
             total += mission.Score;
-            while (!mShowAddNumEffectFinal)
-            {
-                yield return null;
-            }
         }
 
+        // The server's total, counted on from the missions' sum.
         if (loot.BonusCrystal > 0)
         {
             uGUITools.SetActive(LootGamePanel.CrystalBonusNum, true);
