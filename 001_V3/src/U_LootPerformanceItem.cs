@@ -31,7 +31,7 @@ public class U_LootPerformanceItem : UGUIContainer
         m_TweenGroup.TweenCompleted += M_SizeTween_TweenCompleted;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         m_TweenGroup.TweenCompleted -= M_SizeTween_TweenCompleted;
     }
