@@ -33,7 +33,7 @@ public class U_BattleInfoBase : UGUISingleton<U_BattleInfoBase>
                 Kills = stat.Kills,
                 Deaths = stat.Deaths,
                 Flag = "icon_flag_team" + stat.Team,
-                Badge = "icon_badge_" + info.Level,
+                Badge = Ixvirex.CommonTools.GetBadgeIcon(info.Level, string.Empty),
                 // Melee has no teams: only the local player is a friend.
                 TextColor = (melee ? mine : stat.Team == MainGame.TeamID) ? Color.green : Color.red,
                 IsHighLight = mine,
