@@ -38,10 +38,11 @@ static class PersonalExample
                     continue;
                 }
                 string name = (string)steps[i]["open"];
-                // As the detail row does: the first tank of the match showing that name.
-                var tank = tanks.Find(t => t.PlayerName == name);
-                Console.WriteLine("> open {0}{1}", name, MainGame.IsOwnTank(tank) ? " (local player, highlighted)" : "");
-                UGUISingleton<U_Result_PersonalInfoUI>.Instance.Refresh(tank.PlayerInfo);
+                // A detail-tab row showing that name, and its view button.
+                var row = UnityEngine.Object.Instantiate(Engine.Prefab<U_Result_DetailTeamName>("DetailTeamName"));
+                row.RefreshName(name, 0, Color.white);
+                Console.WriteLine("> open {0}{1}", name, Get<Image>(row, "m_HighLight").enabled ? " (local player, highlighted)" : "");
+                EventSystem.Click(Get<Button>(row, "m_ViewDetailBtn").gameObject);
                 Engine.Frame();
                 Print(popup);
             }

@@ -35,11 +35,13 @@ public class PersonalInfoTests
         });
     }
 
-    /// <summary>Opens the player's detail as the detail row does: the match's tank showing that name.</summary>
-    static void Open(string name)
+    /// <summary>Opens the player's detail through a detail-tab row named after them: its view button.</summary>
+    static U_Result_DetailTeamName Open(string name)
     {
-        var tank = GameFlowMgr.Instance.NetworkFooBehaviour.GetAllTanks().Find(t => t.PlayerName == name);
-        UGUISingleton<U_Result_PersonalInfoUI>.Instance.Refresh(tank.PlayerInfo);
+        var row = Object.Instantiate(Engine.Prefab<U_Result_DetailTeamName>("DetailTeamName"));
+        row.RefreshName(name, 0, Color.white);
+        EventSystem.Click(Get<Button>(row, "m_ViewDetailBtn").gameObject);
+        return row;
     }
 
     /// <summary>Each driver row: its name, "" for an empty slot, null when hidden.</summary>
@@ -68,7 +70,7 @@ public class PersonalInfoTests
             Assert.True(Engine.RunUntil(() => GameFlowMgr.Instance.NetworkFooBehaviour.GetAllTanks().Count == 2));
         }
         Assert.False(popup.IsVisible);
-        Open("Vex");
+        Assert.True(Get<Image>(Open("Vex"), "m_HighLight").enabled);
         Assert.True(popup.ObjectEnable && popup.IsVisible);
         Assert.Equal("[L]Vex", Text(popup, "m_NickNameText"));
         Assert.Equal("badge_02", Get<Image>(popup, "m_BadgeIcon").sprite.name);
@@ -84,7 +86,7 @@ public class PersonalInfoTests
         EventSystem.Click(Get<Button>(popup, "m_CloseBtn").gameObject);
         Assert.False(popup.ObjectEnable);
 
-        Open("Kestrel");
+        Assert.False(Get<Image>(Open("Kestrel"), "m_HighLight").enabled);
         Assert.True(popup.ObjectEnable && popup.IsVisible);
         Assert.Equal("[L]Kestrel", Text(popup, "m_NickNameText"));
         Assert.Equal("Recruit", Text(popup, "m_BadgeText"));
