@@ -36,4 +36,23 @@ static class Program
         new GameObject("Socket").AddComponent<Socket>();
         return server;
     }
+
+    static int mPrinted;
+
+    /// <summary>
+    /// Runs the step's seconds in frames, giving the server's answers time to arrive as a real
+    /// frame would; after each frame, prints what changed and what the server received.
+    /// </summary>
+    public static void Seconds(JsonData seconds, GameServer server, Action afterFrame)
+    {
+        double s = seconds.IsDouble ? (double)seconds : (int)seconds;
+        for (int f = Mathf.CeilToInt((float)s / Engine.DeltaTime - 1e-3f); f > 0; f--)
+        {
+            Engine.Frame();
+            System.Threading.Thread.Sleep(5);
+            afterFrame();
+            lock (server.Received)
+                for (; mPrinted < server.Received.Count; mPrinted++) Console.WriteLine("t={0:F2}s server received {1}", Time.time, server.Received[mPrinted]);
+        }
+    }
 }

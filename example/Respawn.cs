@@ -22,7 +22,6 @@ static class RespawnExample
         var ui = Engine.Load<U_RespawnUI>("RespawnUI", SetUpScene);
         var server = Program.StartServer(input);
         var shown = new Dictionary<string, string>();
-        int sent = 0;
         try
         {
             JsonData steps = input["steps"];
@@ -31,16 +30,7 @@ static class RespawnExample
                 JsonData step = steps[i];
                 if (step.ContainsKey("seconds"))
                 {
-                    double s = step["seconds"].IsDouble ? (double)step["seconds"] : (int)step["seconds"];
-                    for (int f = Mathf.CeilToInt((float)s / Engine.DeltaTime - 1e-3f); f > 0; f--)
-                    {
-                        Engine.Frame();
-                        // Gives the server's answers time to arrive, as a real frame would.
-                        System.Threading.Thread.Sleep(5);
-                        Print(ui, controls, shown);
-                        lock (server.Received)
-                            for (; sent < server.Received.Count; sent++) Console.WriteLine("t={0:F2}s server received {1}", Time.time, server.Received[sent]);
-                    }
+                    Program.Seconds(step["seconds"], server, () => Print(ui, controls, shown));
                     continue;
                 }
                 string click = (string)step["click"];

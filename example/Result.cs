@@ -23,7 +23,6 @@ static class ResultExample
         ResultScene.Load();
         var server = Program.StartServer(input);
         var shown = new Dictionary<string, string>();
-        int sent = 0;
         try
         {
             JsonData steps = input["steps"];
@@ -32,18 +31,12 @@ static class ResultExample
                 JsonData step = steps[i];
                 if (step.ContainsKey("seconds"))
                 {
-                    double s = step["seconds"].IsDouble ? (double)step["seconds"] : (int)step["seconds"];
-                    for (int f = Mathf.CeilToInt((float)s / Engine.DeltaTime - 1e-3f); f > 0; f--)
+                    Program.Seconds(step["seconds"], server, () =>
                     {
-                        Engine.Frame();
-                        // Gives the server's answers time to arrive, as a real frame would.
-                        System.Threading.Thread.Sleep(5);
                         if (input.ContainsKey("saved_mode") && Client.Instance.SessionInfo.Account != "")
                             PlayerPrefs.SetInt(Client.Instance.SessionInfo.Account + "_GAME_MODE", (int)input["saved_mode"]);
                         Print(shown);
-                        lock (server.Received)
-                            for (; sent < server.Received.Count; sent++) Console.WriteLine("t={0:F2}s server received {1}", Time.time, server.Received[sent]);
-                    }
+                    });
                     continue;
                 }
                 string click = (string)step["click"];
