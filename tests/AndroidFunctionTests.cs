@@ -205,11 +205,13 @@ public class AndroidFunctionTests
 	}
 
 	[Fact]
-	public void DataPathIsTheExternalFilesDirOrInternalWhenThatThrows()
+	public void DataPathIsTheExternalFilesDirOrInternalWhenThatThrowsOrIsUnavailable()
 	{
 		Device.Load(Base, """{"externalFilesDir": "/sdcard/files"}""");
 		Assert.Equal("/sdcard/files", AndroidFunction.getPersistentDataPath());
 		Device.Load(Base);
+		Assert.Equal("/data/files", AndroidFunction.getPersistentDataPath());
+		Device.Load(Base, """{"externalFilesDir": null}""");
 		Assert.Equal("/data/files", AndroidFunction.getPersistentDataPath());
 	}
 }

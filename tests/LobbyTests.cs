@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using DaikonForge.Tween.Components;
 using Ixvirex.Tank.UI.V3;
 using UnityEngine;
@@ -56,6 +57,11 @@ public class LobbyTests
     static string Tip() { return mUI.transform.Find("m_TipsText").GetComponent<Text>().text; }
     static void Click(Mode id) { EventSystem.Click(mUI.OriginButtonScriptList.Find(b => b.Id == id).gameObject); }
     static bool Wait(Func<bool> condition) { return Engine.RunUntil(condition); }
+    static int IntroHandlers()
+    {
+        var handlers = (Delegate)typeof(TweenPlayableComponent).GetField("TweenCompleted", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mUI.GetComponentInChildren<TweenComponentGroup>());
+        return handlers == null ? 0 : handlers.GetInvocationList().Length;
+    }
 
     const string OPEN = "'lobby_battle_open':[{'cmd':'lobby_battle_open','modes':[0,2,4,6,3,1,5]}]";
     const string BAG_OK = "'check_driver_bag_overflow':[{'cmd':'check_driver_bag_overflow','result':1}]";
@@ -71,6 +77,7 @@ public class LobbyTests
             Assert.Equal(Mode.DeathMatchMode, Front());
             Assert.Equal("tip0", Tip());
             Assert.Single(server.ReceivedCommands("lobby_battle_open"));
+            Assert.Equal(1, IntroHandlers());
 
             EventSystem.Drag(mUI.gameObject, new Vector2(30, 0));
             Engine.Frames(4);
@@ -84,6 +91,8 @@ public class LobbyTests
             Assert.True(Wait(() => UnRealTimeModeUI.Instance.ObjectEnable));
             Assert.Single(server.ReceivedCommands("check_driver_bag_overflow"));
             Assert.False(RealTimeModeUI.Instance.ObjectEnable);
+            mUI.Show(false);
+            Assert.Equal(0, IntroHandlers());
         }
     }
 
@@ -189,7 +198,7 @@ public class LobbyTests
     }
 
     [Fact]
-    public void WaitingPopupsOpenOneAtATimeInTheirPriorityOrder()
+    public void WaitingPopupsWaitForTheStartThenOpenOneAtATimeInTheirPriorityOrder()
     {
         Engine.Reset();
         Panel<CheckBoxUI>(null);
@@ -200,18 +209,18 @@ public class LobbyTests
         wait(typeof(AnnounceUI));
         CheckBoxUI.OpenUI("title", "text", () => opened.Add("ok"), null, "yes", "no");
         wait(typeof(TeachManager));
-        Assert.Equal(new[] { "ContentUnlockUI" }, opened);
+        Assert.Empty(opened);
         Assert.False(CheckBoxUI.Instance.ObjectEnable);
 
-        UIWaitingOpenManager.OnCloseUI();
+        MonoSingleton<UIWaitingOpenManager>.Instance.SetStartCheck();
         Assert.True(CheckBoxUI.Instance.ObjectEnable);
         Assert.Equal("title", CheckBoxUI.Instance.m_TitleText.text);
         EventSystem.Click(CheckBoxUI.Instance.m_OkBtn.gameObject);
-        Assert.Equal(new[] { "ContentUnlockUI", "TeachManager", "ok" }, opened);
+        Assert.Equal(new[] { "TeachManager", "ok" }, opened);
         Assert.True(MonoSingleton<UIWaitingOpenManager>.Instance.IsProcessExecuting(UIWaitingOpenManager.ProcessType.TeachManager));
         UIWaitingOpenManager.OnCloseUI();
         UIWaitingOpenManager.OnCloseUI();
-        Assert.Equal(new[] { "ContentUnlockUI", "TeachManager", "ok", "AnnounceUI", "CouponUGUI" }, opened);
+        Assert.Equal(new[] { "TeachManager", "ok", "AnnounceUI", "CouponUGUI" }, opened);
         Assert.False(MonoSingleton<UIWaitingOpenManager>.Instance.IsProcessExecuting(UIWaitingOpenManager.ProcessType.TeachManager));
     }
 }

@@ -168,6 +168,15 @@ public class RespawnTests : IDisposable
     }
 
     [Fact]
+    public void WithNoWeaponsTheRespawnComesAtOnceWithNone()
+    {
+        Open(Death, weapons: "");
+        Assert.True(Respawns(1));
+        Assert.Equal(new[] { Confirmed("") }, server.ReceivedCommands("C2S_ConfirmRespawn"));
+        Assert.False(ui.IsVisible);
+    }
+
+    [Fact]
     public void GameEndHidesTheOpenScreen()
     {
         Open(Death + ",{\"cmd\":\"game_end\"}");

@@ -187,6 +187,13 @@ public class ResultTests
         EventSystem.Click(RankRows()[1].InviteBtn.gameObject);
         Assert.Empty(MainGame.InviteFriends);
         Assert.Equal(Localization2.GetLang("F10030"), LobbyAlertUI.Messages.Last());
+
+        foreach (string none in new[] { @",""can_invite"":""""", "" })
+        {
+            Open(Match(0).Concat(new[] { Stat(@",""team_score"":{""1"":3,""2"":1}", none) }).ToArray());
+            Assert.Equal(none != "", RankRows()[1].InviteFriendPanel.gameObject.activeSelf);
+            Assert.False(RankRows()[1].InviteBtn.interactable);
+        }
     }
 
     [Fact]

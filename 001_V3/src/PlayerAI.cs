@@ -63,8 +63,10 @@ public class PlayerAI : MonoSingleton<PlayerAI>
     /// </summary>
     public static void Auto(bool enable)
     {
-        // Adding the component is what creates Instance, so a null MainGame.RefTank here throws
-        // before SetAuto can run its own null check.
+        // Adding the component is what creates Instance, so with no tank yet there is nothing to
+        // set, as in SetAuto.
+        if (MainGame.RefTank == null)
+            return;
         if (Instance == null)
         {
             MainGame.RefTank.gameObject.AddComponent<PlayerAI>();
@@ -113,8 +115,8 @@ public class PlayerAI : MonoSingleton<PlayerAI>
             {
                 mRefAI = go.AddComponent<TankAI>();
             }
-            // Unlike SetAuto, this does not check U_TankInput.Instance for null.
-            U_TankInput.Instance.enabled = !IsAuto;
+            if (U_TankInput.Instance != null)
+                U_TankInput.Instance.enabled = !IsAuto;
             mRefAI.UseNewControl(true);
             mRefAI.Behaviour = AIBehaviour.Idle;
             mRefAI.enabled = IsAuto;

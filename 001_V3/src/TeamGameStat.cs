@@ -16,7 +16,7 @@ public class TeamGameStat
 
     public bool InviteEnable;
 
-    public Dictionary<string, object> CanInviteFriends;
+    public Dictionary<string, object> CanInviteFriends = new Dictionary<string, object>();
 
     public string CantInviteMsg = string.Empty;
 
@@ -86,16 +86,15 @@ public class TeamGameStat
         // 可邀請玩家
         InviteEnable = dict.TryGetValue("can_invite", out value);
         // The invite feature counts as enabled whenever the key exists, even if its value is empty
-        // or cannot be cast.
+        // or cannot be cast; such a value leaves no one to invite.
         if (InviteEnable)
         {
-            CanInviteFriends = value as Dictionary<string, object>;
+            CanInviteFriends = value as Dictionary<string, object> ?? CanInviteFriends;
         }
         if (dict.TryGetValue("can_invite", out value))
         {
-            var canList = value as Dictionary<string, object>;
-            // Each key is an account and each value is its MUID; a value that is not a dictionary
-            // makes this loop throw.
+            var canList = CanInviteFriends;
+            // Each key is an account and each value is its MUID.
             foreach (var data in canList)
             {
                 string account = data.Key;

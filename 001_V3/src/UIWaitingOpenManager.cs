@@ -63,8 +63,9 @@ public class UIWaitingOpenManager : MonoSingleton<UIWaitingOpenManager>
     /// </summary>
     private void CheckUIOpen()
     {
-        // Only one popup is open at a time; the next one is picked only after OnCloseUI.
-        if (mIsUIOpenning)
+        // Nothing opens before the start signal, and only one popup is open at a time; the next
+        // one is picked only after OnCloseUI.
+        if (mIsUIOpenning || !mStartCheck)
         {
             return;
         }
@@ -121,10 +122,10 @@ public class UIWaitingOpenManager : MonoSingleton<UIWaitingOpenManager>
     /// <summary>The processes that can hold the waiting slot, named as their UI types.</summary>
     public enum ProcessType { TeachManager }
 
-    /// <summary>Opens the next waiting UI, if none is open.</summary>
+    /// <summary>Gives the start signal and opens the next waiting UI, if none is open.</summary>
     public void StartCheck()
     {
-        CheckUIOpen();
+        SetStartCheck();
     }
 
     /// <summary>Whether the UI open now is the given process.</summary>

@@ -47,8 +47,7 @@ public class U_LootGameCrystalBonus : UGUISingleton<U_LootGameCrystalBonus>
             uGUITools.AddPrefab(UGUISingleton<U_ResultComplete>.Instance.MyPerformancePanel.RectTrans, Resources.Load(PREFAB_PATH) as GameObject);
         }
 
-        // This sets the calling object's own rect, not the Instance that the next lines configure.
-        RectTrans.position = from.position;
+        UGUISingleton<U_LootGameCrystalBonus>.Instance.RectTrans.position = from.position;
         UGUISingleton<U_LootGameCrystalBonus>.Instance.m_TweenMove.StartValue = from.position;
         UGUISingleton<U_LootGameCrystalBonus>.Instance.m_TweenMove.EndValue = to.position;
         UGUISingleton<U_LootGameCrystalBonus>.Instance.m_Num.text = "+" + num;

@@ -135,6 +135,12 @@ public class U_NewResultComplete : UGUISingleton<U_NewResultComplete> {
 		mLootGameTutorialFinal = true;
 	}
 
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		U_BattleTutorialManager.OnNextStep -= LootGameTutorial;
+	}
+
 	private void BattleAgainBtn_Click()
 	{
 		SoundMgr.ClickSound ();

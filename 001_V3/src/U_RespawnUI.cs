@@ -149,6 +149,7 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
             UGUIContainer UI = m_SlotList[i];
 
             PointerEventExtension.AddListener(UI.RectTrans).OnClick += OnSelectUseSub;
+            foreach (U_RespawnItem old in UI.GetComponentsInChildren<U_RespawnItem>()) Destroy(old.gameObject);
             gameObject = uGUITools.AddPrefab(UI.RectTrans, m_ItemPrefab);
             U_RespawnItem component = gameObject.GetComponent<U_RespawnItem>();
             if (component != null && Client.Instance != null)
@@ -339,9 +340,9 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
     public void SelectSub(int _itemIndex)
     {
         this.RespawnIndex = _itemIndex;
-        // Throws if the slot is empty (SubInfo null) or the index is past the list, since
-        // RespawnIndex clamps but _itemIndex is used as given.
-        this.SubId = this.mItemList[_itemIndex].SubInfo.Id;
+        // An empty slot (SubInfo null) respawns with no weapon. Throws if the index is past the
+        // list, since RespawnIndex clamps but _itemIndex is used as given.
+        this.SubId = this.mItemList[_itemIndex].SubInfo != null ? this.mItemList[_itemIndex].SubInfo.Id : string.Empty;
         this.CloseRespawnUI();
         UGUISingleton<U_TankInput>.Instance.OpenAllControlPanel();
         GameFlowMgr.Instance.ConfirmRespawn();

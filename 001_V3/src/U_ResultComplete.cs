@@ -328,6 +328,7 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>
         Client.Instance.OnUserGameStat -= OpenGameStatUI;
         Client.Instance.OnGameStat -= OpenGameTeamStatUI;
         RecordVideoMgr.ShareNotify -= OnShareNotify;
+        U_BattleTutorialManager.OnNextStep -= LootGameTutorial;
 
         // Clears the stored match stats so the next match starts empty.
         Client.Instance.ClearGameStat();

@@ -573,8 +573,9 @@ public static class AndroidFunction
 		try
 		{
 			// An empty type string asks for the root of the app's external files directory rather
-			// than a named subfolder.
-			file = activity.Call<AndroidJavaObject>("getExternalFilesDir", string.Empty);
+			// than a named subfolder. It is null while external storage is unavailable, and then
+			// internal storage is used.
+			file = activity.Call<AndroidJavaObject>("getExternalFilesDir", string.Empty) ?? activity.Call<AndroidJavaObject>("getFilesDir");
 		}
 		catch (Exception)
 		{
@@ -583,7 +584,7 @@ public static class AndroidFunction
 		finally
 		{
 			// Runs after either branch, so file comes from the external files directory when that
-			// call succeeds and from internal storage when it throws. If the fallback call also
+			// call gives one and from internal storage otherwise. If the fallback call also
 			// throws, file is still null here and this line throws too.
 			data_path = file.Call<string>("toString");
 		}

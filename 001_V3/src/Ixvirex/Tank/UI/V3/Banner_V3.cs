@@ -60,10 +60,12 @@ namespace Ixvirex.Tank.UI.V3
 		}
 
         /// <summary>
-        /// A new auto-join resets the banner to its finding-match state and clears Ready.
+        /// A new auto-join resets the banner to its finding-match state, stops a banner still
+        /// loading or showing, and clears Ready.
         /// </summary>
         void Instance_OnAutoJoin(int result, params string[] messages)
         {
+            StopAllCoroutines();
             FadeOutGroup.alpha = 1f;
             FadeInGroup.alpha = 0f;
             Ready = false;
@@ -78,6 +80,7 @@ namespace Ixvirex.Tank.UI.V3
         {
             if (result == (int)Client.Cmd.CommandResultType.Success)
             {
+                StopAllCoroutines();
                 FadeOutGroup.alpha = 1f;
                 FadeInGroup.alpha = 0f;
                 Ready = false;

@@ -678,8 +678,6 @@ namespace Ixvirex.Tank.UI.V3
                     // positions during the intro.
                     UISort(1);
                     m_BtnTweenGroup.Play();
-                    m_BtnTweenGroup.Play();
-                    m_BtnTweenGroup.TweenCompleted += AnimationHandler;
                     m_BtnTweenGroup.TweenCompleted += AnimationHandler;
                     
                 }
