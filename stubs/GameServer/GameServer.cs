@@ -40,6 +40,8 @@ public class GameServer : IDisposable
         }
         catch (SocketException) { }
         catch (ObjectDisposedException) { }
+        // Stopped before the thread reached Accept.
+        catch (InvalidOperationException) { }
     }
 
     void Talk(TcpClient client)
