@@ -91,8 +91,7 @@ public class UIWaitingOpenManager : MonoSingleton<UIWaitingOpenManager>
         {
             if (MonoSingleton<UIWaitingOpenManager>.Instance.mWaitingOpenList[i].Key == MonoSingleton<UIWaitingOpenManager>.Instance.mOpenningUIType)
             {
-                KeyValuePair<Type, Action> pair = new KeyValuePair<Type, Action>(MonoSingleton<UIWaitingOpenManager>.Instance.mOpenningUIType, null);
-                MonoSingleton<UIWaitingOpenManager>.Instance.mWaitingOpenList[i] = pair;
+                MonoSingleton<UIWaitingOpenManager>.Instance.mWaitingOpenList[i] = new KeyValuePair<Type, Action>(MonoSingleton<UIWaitingOpenManager>.Instance.mOpenningUIType, null);
                 MonoSingleton<UIWaitingOpenManager>.Instance.mIsUIOpenning = false;
                 MonoSingleton<UIWaitingOpenManager>.Instance.mOpenningUIType = null;
                 MonoSingleton<UIWaitingOpenManager>.Instance.CheckUIOpen();

@@ -121,7 +121,7 @@ namespace Ixvirex.Tank.UI.V3
             AssetLoader.csBundleUnit unit = AssetLoader.Instance.Load(AssetLoader.AssetFolder.Icon, mapBannerId);
             // On a failed download the handler still sets Ready, so waiting code is not held
             // forever by a missing map.
-            unit.Event_OnDownloadFailed += new System.Action<AssetLoader.csBundleUnit>(DownloadCompleteHandler);
+            unit.Event_OnDownloadFailed += DownloadCompleteHandler;
             yield return StartCoroutine(unit.WaitForLoading());
 
             // With no loaded bundle, neither fade plays and Ready is set only through the failure
@@ -143,7 +143,7 @@ namespace Ixvirex.Tank.UI.V3
             Ready = true;
             // Removes the same handler whether it ran from the failure event or after a successful
             // display.
-            unit.Event_OnDownloadFailed -= new System.Action<AssetLoader.csBundleUnit>(DownloadCompleteHandler);
+            unit.Event_OnDownloadFailed -= DownloadCompleteHandler;
         }
 	}
 }

@@ -66,7 +66,7 @@ namespace Ixvirex.Tank.UI.V3
         private float mMoveValue = 0;
         private float mMoveRect = 0;
         private float mSensitivity = 5;
-        private float mUIDargRange = 5;
+        private float mUIDragRange = 5;
         private float mScaleNumber = 10;
         private float AngleRect;
         private float BaseAngle;
@@ -372,10 +372,10 @@ namespace Ixvirex.Tank.UI.V3
 		/// Delayed by the caller's rotation time so the mode starts after the carousel has turned
 		/// to it.
 		/// </summary>
-		private IEnumerator AutoJoinMode(float time,bool chekcDriver)
+		private IEnumerator AutoJoinMode(float time,bool checkDriver)
 		{
 			yield return new WaitForSeconds (time);
-			if (chekcDriver) {
+			if (checkDriver) {
 				Instance.CheckDriverBoxBomb ();
 			}
             else {
@@ -466,7 +466,7 @@ namespace Ixvirex.Tank.UI.V3
         /// Before the carousel has been laid out, this only records the target and the direct-open
         /// flag. InitialUISet reads them once the layout finishes.
         /// </summary>
-        public static void DirectOpenTargetMode(GameMode targetMode, bool chekcDriver = true, bool directOpen = false, bool turnUI = false)
+        public static void DirectOpenTargetMode(GameMode targetMode, bool checkDriver = true, bool directOpen = false, bool turnUI = false)
         {
 
             Instance.mNowModeTemp = targetMode;
@@ -502,11 +502,11 @@ namespace Ixvirex.Tank.UI.V3
                 }
 
                 if (directOpen)
-                Instance.StartCoroutine(Instance.AutoJoinMode(WaitTime, chekcDriver));
+                Instance.StartCoroutine(Instance.AutoJoinMode(WaitTime, checkDriver));
                 return;
             }
             Instance.mNowMode = Instance.mNowModeTemp;
-            if (chekcDriver)
+            if (checkDriver)
 				Instance.CheckDriverBoxBomb ();
 			else {
 				Instance.OnModeChose (Instance.mNowMode);
@@ -537,7 +537,7 @@ namespace Ixvirex.Tank.UI.V3
         private void CheckDriverBoxBomb()
         {
             mWaitCheckDriverCommand = true;
-            Socket.WriteSocket(string.Format("check_driver_bag_overflow"));
+            Socket.WriteSocket("check_driver_bag_overflow");
             StartCoroutine("WaitCommandTimer");
         }
         private IEnumerator WaitCommandTimer()
@@ -615,7 +615,7 @@ namespace Ixvirex.Tank.UI.V3
                     LogType = "進入升級模式"; LogTypeValue = LogType + string.Format("=>玩家等級 : Lv.{0}", Client.Instance.SessionInfo.Level);
                     // Experience mode opens only when exp_battle_info comes back. The driver-check
                     // flag is cleared in that handler.
-                    Socket.WriteSocket(string.Format("exp_battle_info"));
+                    Socket.WriteSocket("exp_battle_info");
                     break;
             }
             mDirectOpen = false;
@@ -626,7 +626,7 @@ namespace Ixvirex.Tank.UI.V3
             // Locks the panel stack while the tactics scene loads. The 0.3 s wait lets the loading
             // panel show before Begin runs.
             UIPanelManager.Lock();
-            GameObject TempGO = Instantiate(Resources.Load("Tactics/Prefabs/Tactics")) as GameObject;
+            Instantiate(Resources.Load("Tactics/Prefabs/Tactics"));
             Tactics.Instance.Modal.LoadingPanel.Show(Localization2.Localize("inf182") + "...");
             yield return new WaitForSeconds(0.3f);
             Tactics.Instance.Begin();
@@ -835,8 +835,8 @@ namespace Ixvirex.Tank.UI.V3
             {
                 // 扣10元
                 string orderID = string.Format("{0}_{1}", Client.Instance.SessionInfo.Account + "_[駕駛員倉庫]", Utility.GetUnixTime(DateTime.UtcNow));
-                GoogleTracker.TransactionAction(orderID, "駕駛員倉庫", Convert.ToDouble(10), "Gold");
-                GoogleTracker.TransactionItem(orderID, "[駕駛員倉庫]", "擴充駕駛員格子", "駕駛員倉庫", Convert.ToDouble(10), 1, "Gold");
+                GoogleTracker.TransactionAction(orderID, "駕駛員倉庫", 10, "Gold");
+                GoogleTracker.TransactionItem(orderID, "[駕駛員倉庫]", "擴充駕駛員格子", "駕駛員倉庫", 10, 1, "Gold");
             }
             ProcessUI.CloseUI();
         }
@@ -849,13 +849,13 @@ namespace Ixvirex.Tank.UI.V3
             {
                 // The reply must contain all of these keys with lists (or strings for cash_cost
                 // and reset_num). A missing key throws before the panel opens.
-                string[] Arr = (data["exp"] as List<object>).ConvertAll<string>(o => Utility.ConvertToString(o)).ToArray();
-                string[] Arr1 = (data["gmoney"] as List<object>).ConvertAll<string>(o => Utility.ConvertToString(o)).ToArray();
-                string Arr2 = (data["cash_cost"] as string);
-                string Arr3 = (data["reset_num"] as string);
+                string[] Exp = (data["exp"] as List<object>).ConvertAll<string>(o => Utility.ConvertToString(o)).ToArray();
+                string[] Gmoney = (data["gmoney"] as List<object>).ConvertAll<string>(o => Utility.ConvertToString(o)).ToArray();
+                string CashCost = (data["cash_cost"] as string);
+                string ResetNum = (data["reset_num"] as string);
                 string[] IsClear = (data["Ecard_num"] as List<object>).ConvertAll<string>(o => Utility.ConvertToString(o)).ToArray();
                 string[] OpenNeedPair = (data["open_need_num_arr"] as List<object>).ConvertAll<string>(o => Utility.ConvertToString(o)).ToArray();
-                ExperienceModeUI.OpenUI(Arr, Arr1, OpenNeedPair, IsClear, Arr2);
+                ExperienceModeUI.OpenUI(Exp, Gmoney, OpenNeedPair, IsClear, CashCost);
             }
             mWaitCheckDriverCommand = false;
         }
@@ -879,10 +879,10 @@ namespace Ixvirex.Tank.UI.V3
             {
                 // end_time is seconds remaining, counted from the moment this reply is handled.
                 // Zero or a negative value starts no countdown.
-                DateTime now2016 = DateTime.Now.AddSeconds(Utility.GetIntValue(dic, "end_time"));
-                if (DateTime.Now < now2016)
+                DateTime endTime = DateTime.Now.AddSeconds(Utility.GetIntValue(dic, "end_time"));
+                if (DateTime.Now < endTime)
                 {
-                    m_LootGameCT.Countdown(now2016, null);
+                    m_LootGameCT.Countdown(endTime, null);
                 }
             }
         }
