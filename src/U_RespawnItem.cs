@@ -71,14 +71,14 @@ public class U_RespawnItem : UGUIContainer
             {
                 // Throws if this slot's weapon id was never added to the parent's amount table;
                 // InitRespawnItems adds every shown weapon before SetParam stores SubInfo.
-                int respqwnCurrentAmount = U_RespawnUI.Instance.RespqwnCurrentAmount[SubInfo.Id];
-                Color color = (respqwnCurrentAmount == SubInfo.Amount) ? Color.green : Color.white;
-                SpWeapoNum.text = string.Concat(respqwnCurrentAmount, " / ", SubInfo.Amount);
-                SpWeapoNum.color = (respqwnCurrentAmount == 0) ? Color.red : color;
+                int currentAmount = U_RespawnUI.Instance.RespqwnCurrentAmount[SubInfo.Id];
+                Color color = (currentAmount == SubInfo.Amount) ? Color.green : Color.white;
+                SpWeapoNum.text = string.Concat(currentAmount, " / ", SubInfo.Amount);
+                SpWeapoNum.color = (currentAmount == 0) ? Color.red : color;
                 // Enables or disables clicks on the whole slot, not just this item, so a slot with
                 // no uses left cannot be picked.
-                mParent.GroupContainer.blocksRaycasts = (respqwnCurrentAmount > 0);
-                mParent.GroupContainer.alpha = (float)((respqwnCurrentAmount > 0) ? 1 : 0.5);
+                mParent.GroupContainer.blocksRaycasts = (currentAmount > 0);
+                mParent.GroupContainer.alpha = (currentAmount > 0) ? 1f : 0.5f;
             }
         }
     }

@@ -73,14 +73,14 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
     /// Remaining uses per weapon id. Filled on first init only, so later inits keep counts already
     /// reported through SetCurrentAmount.
     /// </summary>
-    private System.Collections.Generic.Dictionary<string, int> mRespqwnCurrentAmount = new System.Collections.Generic.Dictionary<string, int>();
+    private System.Collections.Generic.Dictionary<string, int> mRespawnCurrentAmount = new System.Collections.Generic.Dictionary<string, int>();
     public bool IsFristRespawn = true;
     private bool IsSetDoneWinningCondition = true;
     public System.Collections.Generic.Dictionary<string, int> RespqwnCurrentAmount
     {
         get
         {
-            return this.mRespqwnCurrentAmount;
+            return this.mRespawnCurrentAmount;
         }
     }
     /// <summary>
@@ -108,7 +108,7 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
         if (GameFlowMgr.Instance && GameFlowMgr.Instance.NetworkFooBehaviour)
         { GameFlowMgr.Instance.NetworkFooBehaviour.OnGameEnd += GameEnd; }
         m_BackGroupBtn.onClick.AddListener(NoSubWeaponSelect);
-        m_RevivalBtn.onClick.AddListener(RevialBtn);
+        m_RevivalBtn.onClick.AddListener(RevivalBtn);
         IsSetDoneWinningCondition = true;
         // Runs Show(false), which also hides the battle info panel and builds the win-condition
         // text once.
@@ -140,41 +140,41 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
         RemoveListenerForSelectTank();
         this.mItemList = new System.Collections.Generic.List<U_RespawnItem>();
         SubWeaponInfo2[] subWeapons = Client.Instance.PlayerInfo.SubWeapons;
-        int num = subWeapons.Length;
-        m_TipLabel.text = string.Format(Localization2.Localize("wpn004"), num);
-        int num2 = 0;
+        int weaponCount = subWeapons.Length;
+        m_TipLabel.text = string.Format(Localization2.Localize("wpn004"), weaponCount);
+        int noAmountCount = 0;
         for (int i = 0; i < m_SlotList.Length; i++)
         {
-            GameObject gameObject = null;
+            GameObject itemObject = null;
             UGUIContainer UI = m_SlotList[i];
 
             PointerEventExtension.AddListener(UI.RectTrans).OnClick += OnSelectUseSub;
             foreach (U_RespawnItem old in UI.GetComponentsInChildren<U_RespawnItem>()) Destroy(old.gameObject);
-            gameObject = uGUITools.AddPrefab(UI.RectTrans, m_ItemPrefab);
-            U_RespawnItem component = gameObject.GetComponent<U_RespawnItem>();
-            if (component != null && Client.Instance != null)
+            itemObject = uGUITools.AddPrefab(UI.RectTrans, m_ItemPrefab);
+            U_RespawnItem item = itemObject.GetComponent<U_RespawnItem>();
+            if (item != null && Client.Instance != null)
             {
                 // Slots past the weapon count stop taking clicks.
-                UI.GroupContainer.blocksRaycasts = m_SlotList[i].enabled = ((i < num));
-                if (i < num)
+                UI.GroupContainer.blocksRaycasts = m_SlotList[i].enabled = i < weaponCount;
+                if (i < weaponCount)
                 {
                     SubWeaponInfo2 subWeaponInfo = subWeapons.ElementAt(i);
-                    if (!mRespqwnCurrentAmount.ContainsKey(subWeaponInfo.Id))
-                        mRespqwnCurrentAmount[subWeaponInfo.Id] = subWeaponInfo.Amount;
+                    if (!mRespawnCurrentAmount.ContainsKey(subWeaponInfo.Id))
+                        mRespawnCurrentAmount[subWeaponInfo.Id] = subWeaponInfo.Amount;
                     // Counts weapons whose full allowance is zero. If all of them have zero (or
                     // there are none), the background button is shown so the player can respawn
                     // without a weapon.
-                    num2 = (subWeaponInfo.Amount <= 0) ? num2 + 1 : num2;
-                    component.SetParam(subWeaponInfo, mRespqwnCurrentAmount[subWeaponInfo.Id], m_SlotList[i]);
+                    noAmountCount = (subWeaponInfo.Amount <= 0) ? noAmountCount + 1 : noAmountCount;
+                    item.SetParam(subWeaponInfo, mRespawnCurrentAmount[subWeaponInfo.Id], m_SlotList[i]);
                 }
                 else
                 {
-                    component.SetEmpty();
+                    item.SetEmpty();
                 }
             }
-            this.mItemList.Add(component);
+            this.mItemList.Add(item);
         }
-        uGUITools.SetActive(m_BackGroupBtn, num2 >= num);
+        uGUITools.SetActive(m_BackGroupBtn, noAmountCount >= weaponCount);
         this.GameWinningCondition();
         // Clamps to slot 0 and highlights it as the default pick.
         this.RespawnIndex = 0;
@@ -214,28 +214,28 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
     private void GameWinningCondition()
     {
         m_WinningConditionPanel.Hide();
-        string str = string.Empty;
+        string conditionKey = string.Empty;
         switch (MainGame.InGameMode)
         {
             case GameMode.Destroy:
-                str = "btl034";
+                conditionKey = "btl034";
                 break;
             case GameMode.Melee:
-                str = "btl035";
+                conditionKey = "btl035";
                 break;
             case GameMode.LootGame:
-                str = "tour017";
+                conditionKey = "tour017";
                 break;
             case GameMode.BloodyBattle:
-                str = "btl026";
+                conditionKey = "btl026";
                 break;
             default:
                 break;
         }
-        if (!string.IsNullOrEmpty(str))
+        if (!string.IsNullOrEmpty(conditionKey))
         {
             m_WinningConditionPanel.Show();
-            m_WinningConditionLabel.text = Localization2.Localize(str);
+            m_WinningConditionLabel.text = Localization2.Localize(conditionKey);
         }
     }
     private void Show(bool _visible)
@@ -246,10 +246,10 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
             // The first respawn goes straight to the 5 s weapon choice; later ones wait 10 s first
             // unless in exp mode.
             this.mCountdownTime = this.IsFristRespawn ? SELECT_SP_COUNT_DOWN : WAIT_COUNT_DOWN;
-            bool flag = IsFristRespawn || Client.Instance.IsExpMode;
-            m_SelectWeaponPanel.IsVisible = flag;
-            uGUITools.SetActive(m_WaitRespawnPanel, !flag);
-            this.IsSelectSpWeaponTime = flag;
+            bool selectWeapon = IsFristRespawn || Client.Instance.IsExpMode;
+            m_SelectWeaponPanel.IsVisible = selectWeapon;
+            uGUITools.SetActive(m_WaitRespawnPanel, !selectWeapon);
+            this.IsSelectSpWeaponTime = selectWeapon;
             // Cleared after the first showing, so later openings use the wait panel.
             this.IsFristRespawn = false;
         }
@@ -280,7 +280,7 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
         SelectSub(RespawnIndex);
     }
 
-    private void RevialBtn()
+    private void RevivalBtn()
     {
         GameFlowMgr.Instance.NetworkFooBehaviour.GetComponent<NetworkView>().RPC("C2S_PayToReborn", RPCMode.Server, new object[] { MainGame.NetworkID });
         GoogleTracker.ImmediatelyReviveEvent("立即復活", string.Empty);
@@ -330,7 +330,7 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
             IsSelectSpWeaponTime = true;
             mTimer = Time.realtimeSinceStartup;
             // result is always true here, so this restarts a 5 s weapon-selection countdown.
-            mCountdownTime = result ? 5f : mCountdownTime;
+            mCountdownTime = result ? SELECT_SP_COUNT_DOWN : mCountdownTime;
         }
         else
         {
@@ -349,9 +349,9 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
     }
     public void SetCurrentAmount(string id, int amount)
     {
-        if (this.mRespqwnCurrentAmount.ContainsKey(id))
+        if (this.mRespawnCurrentAmount.ContainsKey(id))
         {
-            this.mRespqwnCurrentAmount[id] = amount;
+            this.mRespawnCurrentAmount[id] = amount;
         }
     }
     private void Countdown()
@@ -406,7 +406,7 @@ public class U_RespawnUI : UGUISingleton<U_RespawnUI>
                 int index = 0;
                 // Picks the first entry with uses left by its position in the dictionary; this
                 // assumes that order matches the slot order.
-                foreach (System.Collections.Generic.KeyValuePair<string, int> current in this.mRespqwnCurrentAmount)
+                foreach (System.Collections.Generic.KeyValuePair<string, int> current in this.mRespawnCurrentAmount)
                 {
                     if (current.Value > 0)
                     {
