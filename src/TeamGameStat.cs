@@ -45,10 +45,10 @@ public class TeamGameStat
         object value;
         if (dict.TryGetValue("team_score", out value))
         {
-            var TempDict = value as Dictionary<string, object>;
+            var teamScoreDict = value as Dictionary<string, object>;
             // If team_score is present but not a dictionary, the cast gives null and this loop
             // throws; a repeated team key also throws on Add.
-            foreach (var item in TempDict)
+            foreach (var item in teamScoreDict)
             {
                 TeamScore.Add(Utility.ConvertToInt32(item.Key), Utility.ConvertToInt32(item.Value));
             }
@@ -60,15 +60,13 @@ public class TeamGameStat
             var detailDict = value as Dictionary<string, object>;
             if (detailDict != null)
             {
-                UserGameStat temp = null;
                 Dictionary<string, object> item;
                 foreach (var data in detailDict)
                 {
                     item = data.Value as Dictionary<string, object>;
                     // A player entry that is not a dictionary reaches UserGameStat as null, which
                     // gives an all-zero stat object.
-                    temp = new UserGameStat(item, Client.Instance.InGameMode);
-                    Details.Add(data.Key, temp);
+                    Details.Add(data.Key, new UserGameStat(item, Client.Instance.InGameMode));
                 }
             }
         }
@@ -93,14 +91,12 @@ public class TeamGameStat
         }
         if (dict.TryGetValue("can_invite", out value))
         {
-            var canList = CanInviteFriends;
             // Each key is an account and each value is its MUID.
-            foreach (var data in canList)
+            foreach (var data in CanInviteFriends)
             {
                 string account = data.Key;
-                string targetMUID = Ixvirex.Utility.ConvertToString(data.Value, string.Empty); ;
-                InviteData ed = new InviteData(account, targetMUID);
-                CanInviteList.Add(ed);
+                string targetMUID = Ixvirex.Utility.ConvertToString(data.Value, string.Empty);
+                CanInviteList.Add(new InviteData(account, targetMUID));
             }
         }
     }

@@ -573,35 +573,31 @@ public class UserGameStat
                     // The transaction id is the account, a fixed label and the current Unix time,
                     // so two purchases in the same second get the same id.
                     String Txid = string.Format("{0}_{1}", Client.Instance.SessionInfo.Account + "_[加速復活]", Ixvirex.Utility.GetUnixTime(DateTime.UtcNow));
-                    // Unit price 1 times the quantity, so the transaction total equals the amount
-                    // spent.
-                    double[] v = { Convert.ToDouble(1) * SpeedAccess };
+                    Valdara.Tracker.GoogleTracker.TransactionAction(Txid, "遊戲中", SpeedAccess, "Gold", 0, 0);
 
-                    Valdara.Tracker.GoogleTracker.TransactionAction(Txid, "遊戲中", v[0], "Gold", 0, 0);
-
-                    Valdara.Tracker.GoogleTracker.TransactionItem(Txid, "[加速復活]", "遊戲內加速復活", "加速復活", Convert.ToDouble(1), SpeedAccess, "Gold");
+                    Valdara.Tracker.GoogleTracker.TransactionItem(Txid, "[加速復活]", "遊戲內加速復活", "加速復活", 1, SpeedAccess, "Gold");
                 }
             }
 
             // 殲滅敵方基地-耐久度
             if (dict.TryGetValue("durability_arr", out value))
             {
-                var temp = value as List<object>;
+                var durabilityArr = value as List<object>;
                 // durability_arr holds [old, now] and must contain at least 2 items.
-                mOldDurability = Utility.ConvertToInt32(temp[0], 0);
-                mNowDurability = Utility.ConvertToInt32(temp[1], 0);
+                mOldDurability = Utility.ConvertToInt32(durabilityArr[0], 0);
+                mNowDurability = Utility.ConvertToInt32(durabilityArr[1], 0);
             }
 			// 個人高/最高分數
         if (dict.TryGetValue("self_rank_data", out value))
             {
-                var temp = value as Dictionary<string, object>;
+                var selfRankData = value as Dictionary<string, object>;
                 // A self_rank_data value that is not a dictionary casts to null; this works only
                 // if GetIntValue handles a null receiver.
-                mHighScore = temp.GetIntValue("high_score", 0);
-                mSelf_7_Score = temp.GetIntValue("self_7_score", 0);
-                mGlobal_Score = temp.GetIntValue("global_score", 0);
-                mIsNewHighScroe = temp.GetIntValue("new_high_score", 0) == 1;
-                mIsRankRecord = temp.GetIntValue("rank_record", 0) == 1;
+                mHighScore = selfRankData.GetIntValue("high_score", 0);
+                mSelf_7_Score = selfRankData.GetIntValue("self_7_score", 0);
+                mGlobal_Score = selfRankData.GetIntValue("global_score", 0);
+                mIsNewHighScroe = selfRankData.GetIntValue("new_high_score", 0) == 1;
+                mIsRankRecord = selfRankData.GetIntValue("rank_record", 0) == 1;
             }
         }
         else
