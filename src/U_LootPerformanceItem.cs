@@ -48,16 +48,16 @@ public class U_LootPerformanceItem : UGUIContainer
         }
     }
 
-    public void Refresh(LootGameBattleMission i)
+    public void Refresh(LootGameBattleMission mission)
     {        
-        UGUISpriteTool.ChangerSprite(m_Icon, i.Completed ? FINISHED_IMG : UNFINISHED_IMG);
+        UGUISpriteTool.ChangerSprite(m_Icon, mission.Completed ? FINISHED_IMG : UNFINISHED_IMG);
         // A message is formatted with Num only when Num is positive; zero or less shows the raw
         // localized text.
-        m_Text.text = i.Num > 0 ? string.Format(Localization2.GetLang(i.Msg), i.Num) : Localization2.GetLang(i.Msg);
-        m_Text.color = i.Completed ? FINISHED_COLOR : UNFINISHED_COLOR;
+        m_Text.text = mission.Num > 0 ? string.Format(Localization2.GetLang(mission.Msg), mission.Num) : Localization2.GetLang(mission.Msg);
+        m_Text.color = mission.Completed ? FINISHED_COLOR : UNFINISHED_COLOR;
         // Only completed missions play the tween, so only they report tween completion to the
         // panel.
-        if(i.Completed)
+        if(mission.Completed)
         {
             m_TweenGroup.Play();
         }

@@ -104,7 +104,7 @@ public partial class U_MyPerformancePanel : UGUIContainer {
 
 			LootGamePanel.Content.ObjectEnable = true;
 			// The loot tutorial starts only while the per-account saved flag is still 0.
-			if (Client.Instance.TeamGameStat != null && PlayerPrefs.GetInt("SaveTutorialLootGameBattle" + Client.Instance.SessionInfo.Account,0) == 0) {
+			if (Client.Instance.TeamGameStat != null && PlayerPrefs.GetInt(U_BattleTutorialManager.SAVE_TUTORIAL_LOOTGAME_BATTLE + Client.Instance.SessionInfo.Account,0) == 0) {
 				U_BattleTutorialManager.StartTutorial (U_LootGameTutorialData.GetLootGameTutorialData());
 			}
 		} else {
@@ -275,11 +275,11 @@ public partial class U_MyPerformancePanel : UGUIContainer {
 		}
 	}
 
-	void AddMyPerformance(string str, int i)
+	void AddMyPerformance(string title, int count)
 	{
-		if (i != 0 && NormalPanel.PerformanceItem) {
-			U_PerformanceInfoItem myP = uGUITools.AddPrefab(NormalPanel.MyPerformanceContent,NormalPanel.PerformanceItem).GetComponent<U_PerformanceInfoItem>();
-			myP.Refresh(str,i.ToString());
+		if (count != 0 && NormalPanel.PerformanceItem) {
+			U_PerformanceInfoItem item = uGUITools.AddPrefab(NormalPanel.MyPerformanceContent,NormalPanel.PerformanceItem).GetComponent<U_PerformanceInfoItem>();
+			item.Refresh(title,count.ToString());
 		}
 	}
 
@@ -339,7 +339,7 @@ public partial class U_MyPerformancePanel : UGUIContainer {
 		// prefix.
 		bool minus = finalNum < 0;
 		finalNum = Mathf.Abs (finalNum);
-		SoundUnit mAddSound = PlayLoopAudio ("exp_gain_new");
+		SoundUnit addSound = PlayLoopAudio ("exp_gain_new");
 		if (finalNum >= 0) {
 			
 			float n = startNum != 0 ? startNum : 0;
@@ -371,8 +371,8 @@ public partial class U_MyPerformancePanel : UGUIContainer {
 			label.text += finalNum.ToString ("N0");
 		}
 
-		if (mAddSound != null) {
-			mAddSound.StopAudio ();
+		if (addSound != null) {
+			addSound.StopAudio ();
 		}
 	}
 

@@ -63,22 +63,22 @@ public class U_NewResultComplete : UGUISingleton<U_NewResultComplete> {
 	{
 		// The incoming tab slides in from the right when leaving the rank panel and from the left
 		// otherwise.
-		TweenVector2Property vector2 = tabBtn.content.GetComponent<TweenVector2Property>();
-		vector2.StartValue = mSelectPanel == m_RankPanel.RectTrans ? PanelTweenRight : PanelTweenLeft;
-		vector2.EndValue = PanelTweenCenter;
-		vector2.Duration = 0.25f;
-		vector2.Play ();
+		TweenVector2Property incomingTween = tabBtn.content.GetComponent<TweenVector2Property>();
+		incomingTween.StartValue = mSelectPanel == m_RankPanel.RectTrans ? PanelTweenRight : PanelTweenLeft;
+		incomingTween.EndValue = PanelTweenCenter;
+		incomingTween.Duration = 0.25f;
+		incomingTween.Play ();
 
 		if (mSelectPanel != null) {
-			TweenVector2Property vector2_2 = mSelectPanel.GetComponent<TweenVector2Property>();
+			TweenVector2Property outgoingTween = mSelectPanel.GetComponent<TweenVector2Property>();
 			// The outgoing panel is shown so it stays visible while it slides out.
 			mSelectPanel.GetComponent<UGUIContainer> ().Show ();
-			vector2_2.StartValue = PanelTweenCenter;
+			outgoingTween.StartValue = PanelTweenCenter;
 			// The chained == compares a bool with the rank panel, which is unlike the matching
 			// expression above.
-			vector2_2.EndValue = mSelectPanel == m_RankPanel.RectTrans ==  m_RankPanel ? PanelTweenLeft : PanelTweenRight;
-			vector2_2.Duration = 0.25f;
-			vector2_2.Play ();
+			outgoingTween.EndValue = mSelectPanel == m_RankPanel.RectTrans ==  m_RankPanel ? PanelTweenLeft : PanelTweenRight;
+			outgoingTween.Duration = 0.25f;
+			outgoingTween.Play ();
 		}
 
 		// Stored after the tweens, because the directions above depend on the panel selected
@@ -159,7 +159,7 @@ public class U_NewResultComplete : UGUISingleton<U_NewResultComplete> {
 		Client.Instance.AutoJoinGame (AccountPrefs.GetInt("GAME_MODE",0), -99);
 	}
 
-	public void Open(U_ResultComplete.ResultType mResultType,bool isUserGameStat = false)
+	public void Open(U_ResultComplete.ResultType resultType,bool isUserGameStat = false)
 	{
 		m_GameModeTitle.text = ModeManager.GetModeTitle ();
 		mIsOnlyStatusPage = isUserGameStat;
@@ -217,16 +217,16 @@ public class U_NewResultComplete : UGUISingleton<U_NewResultComplete> {
 				}
 			}
 
-			switch (mResultType) {
+			switch (resultType) {
 			case U_ResultComplete.ResultType.TeamResult:
 			case U_ResultComplete.ResultType.TeamBloodResult:
 			case U_ResultComplete.ResultType.LootGame:
 				// A loot game is won only when the enemy score is 0. Other modes compare the
 				// scores, and equal scores are a draw.
-				bool isWin = mResultType == U_ResultComplete.ResultType.LootGame ? !(enemyTeamScore > 0) : myTeamScore > enemyTeamScore;
+				bool isWin = resultType == U_ResultComplete.ResultType.LootGame ? !(enemyTeamScore > 0) : myTeamScore > enemyTeamScore;
 				if (isWin) {
 					m_Victory.SetActive (true);
-				} else if (myTeamScore < enemyTeamScore || (mResultType == U_ResultComplete.ResultType.LootGame && enemyTeamScore > 0)) {
+				} else if (myTeamScore < enemyTeamScore || (resultType == U_ResultComplete.ResultType.LootGame && enemyTeamScore > 0)) {
 					m_Defeat.SetActive (true);
 				} else {
 					m_Draw.SetActive (true);
@@ -248,7 +248,7 @@ public class U_NewResultComplete : UGUISingleton<U_NewResultComplete> {
 			}
 
 			// Subscribed only while the loot tutorial is unfinished for this account.
-			if (PlayerPrefs.GetInt("SaveTutorialLootGameBattle" + Client.Instance.SessionInfo.Account ,0) == 0) {
+			if (PlayerPrefs.GetInt(U_BattleTutorialManager.SAVE_TUTORIAL_LOOTGAME_BATTLE + Client.Instance.SessionInfo.Account ,0) == 0) {
 				U_BattleTutorialManager.OnNextStep += LootGameTutorial;
 			}
 

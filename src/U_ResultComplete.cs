@@ -399,8 +399,8 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>
                     ColonText.enabled = MScoreText.enabled = EScoreText.enabled = mResultType != ResultType.LootGame;
                     // LootGame is a win only when enemy HP is 0 or below. Example: my 0 and enemy
                     // 0 counts as victory. Other modes need myScore > enemyScore.
-                    var result = mResultType == ResultType.LootGame ? enemyScore <= 0 : myScore > enemyScore;
-                    if (result)
+                    var isWin = mResultType == ResultType.LootGame ? enemyScore <= 0 : myScore > enemyScore;
+                    if (isWin)
                     {
                         UGUISpriteTool.ChangerSprite(ResultMsgImage, "resault_victory");
                     }
@@ -432,7 +432,7 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>
             }
 
             // Hooks the tutorial step until the per-account loot tutorial flag has been saved.
-            if (PlayerPrefs.GetInt("SaveTutorialLootGameBattle" + Client.Instance.SessionInfo.Account, 0) == 0)
+            if (PlayerPrefs.GetInt(U_BattleTutorialManager.SAVE_TUTORIAL_LOOTGAME_BATTLE + Client.Instance.SessionInfo.Account, 0) == 0)
             {
                 U_BattleTutorialManager.OnNextStep += LootGameTutorial;
             }
@@ -534,8 +534,8 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>
 
     private void Instance_OnLeaveRoom(int result, params string[] messages)
     {
-        // Returns to the transition scene only on result code 1.
-        if (result == 1)
+        // Returns to the transition scene only on success.
+        if (result == (int)Client.Cmd.CommandResultType.Success)
             GoToGargae();
     }
 

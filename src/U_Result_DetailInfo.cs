@@ -65,7 +65,7 @@ public class U_Result_DetailInfo : UGUIContainer
     /// every row line up under the headers; the argument order follows the column order.
     /// </summary>
     public void SetZoneSize(float fristblood_W, float kill_W, float revenge_W, float assists_W, float rob_W, float spkill_W,
-        float gaveDamage_W, float receivedDamage_W, float revival_W, float hitRate_W, float hitCombo_W, float peris_W, float percision_W)
+        float gaveDamage_W, float receivedDamage_W, float revival_W, float hitRate_W, float hitCombo_W, float peris_W, float precision_W)
     {
         m_FristBloodZone.minWidth = fristblood_W;
         m_KillZone.minWidth = kill_W;
@@ -79,7 +79,7 @@ public class U_Result_DetailInfo : UGUIContainer
         m_HitRateZone.minWidth = hitRate_W;
         m_HitComboZone.minWidth = hitCombo_W;
         m_PerisZone.minWidth = peris_W;
-        m_PrecisionZone.minWidth = percision_W;
+        m_PrecisionZone.minWidth = precision_W;
     }
 
     /// <summary>

@@ -113,43 +113,41 @@ public class U_Result_PersonalInfoUI : UGUISingleton<U_Result_PersonalInfoUI>,ID
         {
             // Rows are reused: a hidden row is taken first and a new prefab row is added only when
             // none is left, so the list grows to the largest DriverNum seen.
-            var DivInfo = mDriverList.Find(d => d.IsOpen == false);
+            var driverInfo = mDriverList.Find(d => d.IsOpen == false);
 
-            if (DivInfo == null)
+            if (driverInfo == null)
             {
-                DivInfo = uGUITools.AddPrefab(m_DriverList, m_DriverSimple.gameObject).GetComponent<U_DriverSimpleInfo>();
-                mDriverList.Add(DivInfo);
+                driverInfo = uGUITools.AddPrefab(m_DriverList, m_DriverSimple.gameObject).GetComponent<U_DriverSimpleInfo>();
+                mDriverList.Add(driverInfo);
             }
 
             var driverData = (info.Drivers.Count > i) ? info.Drivers[i] : null;
             if (driverData != null)
             {
                 // Only rows with a driver are renamed; an empty slot keeps its previous name.
-                DivInfo.name = driverData.Id;
+                driverInfo.name = driverData.Id;
             }
             // Scale is reset to one on every reuse because the row may be parented under a scaled
             // layout.
-            DivInfo.transform.localScale = Vector3.one;
-            DivInfo.Refresh(driverData);
+            driverInfo.transform.localScale = Vector3.one;
+            driverInfo.Refresh(driverData);
         }
     }
 
-    private static Predicate<U_DriverSimpleInfo> Dpw;
-
-    private void RefreshGun2DesignateUI(SubWeaponInfo2[] list)
+    private void RefreshGun2DesignateUI(SubWeaponInfo2[] subWeapons)
     {
         for (int i = 0; i < m_WeaponList.Count; i++)
         {
             U_Reslut_Personal_SPInfo info = m_WeaponList[i];
             // A weapon slot shows only when the array reaches that index and its id is not "0";
             // otherwise the slot is blanked so an earlier player's weapon does not linger.
-            if (list.Length > i && list[i].Id != "0")
+            if (subWeapons.Length > i && subWeapons[i].Id != "0")
             {
                 info.SPIcon.enabled = true;
                 // The small icon is loaded by the weapon id plus "_s" at 72 by 72.
-                uGUITools.UGuiLoadingIcon(info.SPIcon, list[i].Id+"_s",Vector2.one*72, null);
-                info.SPAtk.text = list[i].Power.ToString();
-                info.SPName.text = Localization2.GetLang(list[i].Id);
+                uGUITools.UGuiLoadingIcon(info.SPIcon, subWeapons[i].Id+"_s",Vector2.one*72, null);
+                info.SPAtk.text = subWeapons[i].Power.ToString();
+                info.SPName.text = Localization2.GetLang(subWeapons[i].Id);
             }
             else
             {

@@ -106,33 +106,33 @@ public class U_Result_PlayerInfo : MonoBehaviour
         }
     }
 
-    void SetRankDisplay(BattleData mBattleData)
+    void SetRankDisplay(BattleData battleData)
     {
 
         if (MainGame.InGameMode == GameMode.Melee)
         {
-            RankFormatPvN(mBattleData);
+            RankFormatPvN(battleData);
         }
         else
         {
-            RankFormatNormal(mBattleData);
+            RankFormatNormal(battleData);
         }
 
     }
-    void RankFormatNormal(BattleData mBattleData)
+    void RankFormatNormal(BattleData battleData)
     {
         RankIcon.enabled = false;
         RankText.enabled = true;
-        RankText.text = Ixvirex.Utility.ConvertToString(mBattleData.Rank, string.Empty);
+        RankText.text = Ixvirex.Utility.ConvertToString(battleData.Rank, string.Empty);
     }
-    void RankFormatPvN(BattleData mBattleData)
+    void RankFormatPvN(BattleData battleData)
     {
         // Melee ranks 1-3 use icon sprites. Higher ranks fall back to text.
-        if (mBattleData.Rank <= 3)
+        if (battleData.Rank <= 3)
         {
             RankIcon.enabled = true;
             RankText.enabled = false;
-            UGUISpriteTool.ChangerSprite(RankIcon, @"LootGame-icon_rank_0" + mBattleData.Rank);
+            UGUISpriteTool.ChangerSprite(RankIcon, @"LootGame-icon_rank_0" + battleData.Rank);
             RankIcon.SetNativeSize();
         }
         else
@@ -143,7 +143,7 @@ public class U_Result_PlayerInfo : MonoBehaviour
         if (!RankIcon.enabled)
         {
             RankText.enabled = true;
-            RankText.text = Ixvirex.Utility.ConvertToString(mBattleData.Rank, string.Empty);
+            RankText.text = Ixvirex.Utility.ConvertToString(battleData.Rank, string.Empty);
         }
     }
 }

@@ -180,12 +180,12 @@ public class U_Result_RankPanel : UGUIContainer
     {
         if (mSortData != null)
         {
-            int Indx = 0;
+            int index = 0;
             foreach (BattleData item in mSortData)
             {
-                if (m_PlayerInfoList.Count > Indx)
+                if (m_PlayerInfoList.Count > index)
                 {
-                    m_PlayerInfoList[Indx].Refresh(item);
+                    m_PlayerInfoList[index].Refresh(item);
                 }
                 else
                 {
@@ -193,23 +193,23 @@ public class U_Result_RankPanel : UGUIContainer
                     // which panel is shown and where the row is parented.
                     var IsPVP = MainGame.InGameMode == GameMode.Melee;
 
-                    RectTransform par = null;
+                    RectTransform parent = null;
 
                     if (IsPVP)
-                        par = m_PVP_InfoPanel;
+                        parent = m_PVP_InfoPanel;
                     else
-                        par = m_TVT_InfoPanel;
+                        parent = m_TVT_InfoPanel;
 
                     uGUITools.SetActive(m_PVP_InfoPanel, IsPVP);
                     uGUITools.SetActive(m_TVT_InfoPanel, !IsPVP);
 
-                    GameObject obj = uGUITools.AddPrefab(par, m_Result_PlayerInfo);
-                    U_Result_PlayerInfo playerInfo = obj.GetComponent<U_Result_PlayerInfo>();
-                    obj.SetActive(true);
+                    GameObject playerInfoObj = uGUITools.AddPrefab(parent, m_Result_PlayerInfo);
+                    U_Result_PlayerInfo playerInfo = playerInfoObj.GetComponent<U_Result_PlayerInfo>();
+                    playerInfoObj.SetActive(true);
                     playerInfo.Refresh(item);
                     m_PlayerInfoList.Add(playerInfo);
                 }
-                Indx++;
+                index++;
             }
         }
         else
@@ -219,8 +219,7 @@ public class U_Result_RankPanel : UGUIContainer
     }
     List<BattleData> GetTestData()
     {
-        List<BattleData> tempDatas = new List<BattleData>();
 
-        return tempDatas;
+        return new List<BattleData>();
     }
 }
