@@ -781,7 +781,6 @@ public static class AndroidFunction
 	{
 		AndroidJavaClass jc    = new AndroidJavaClass("com/unity3d/player/UnityPlayer");
 		AndroidJavaObject jo   = jc.GetStatic<AndroidJavaObject> ("currentActivity");
-		AndroidJavaObject jm = jo.Call<AndroidJavaObject> ("getPackageManager");
 		return jo.Call<string>("getPackageName");
 	}
 
