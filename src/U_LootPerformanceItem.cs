@@ -28,19 +28,19 @@ public class U_LootPerformanceItem : UGUIContainer
     protected override void Awake()
     {
         base.Awake();
-        m_TweenGroup.TweenCompleted += M_SizeTween_TweenCompleted;
+        m_TweenGroup.TweenCompleted += M_TweenGroup_TweenCompleted;
     }
 
     void OnDestroy()
     {
-        m_TweenGroup.TweenCompleted -= M_SizeTween_TweenCompleted;
+        m_TweenGroup.TweenCompleted -= M_TweenGroup_TweenCompleted;
     }
 
     /// <summary>
     /// When the row's tween ends, it notifies the performance panel so the result sequence can go
     /// on.
     /// </summary>
-    void M_SizeTween_TweenCompleted(TweenPlayableComponent sender)
+    void M_TweenGroup_TweenCompleted(TweenPlayableComponent sender)
     {
         if(UGUISingleton<U_ResultComplete>.Instance != null)
         {

@@ -198,7 +198,7 @@ public partial class U_MyPerformancePanel : UGUIContainer {
 
 			ShowCrystalBonus (loot);
 
-			StartCoroutine( ShowAddRaito( LootGamePanel.LevelBar, mUserData.OldLevel, mUserData.Exp));
+			StartCoroutine( ShowAddRatio( LootGamePanel.LevelBar, mUserData.OldLevel, mUserData.Exp));
 		} else {
 
 			ShowRobEffect (NormalPanel.RobCoinContnet, mUserData.GRobMoney);
@@ -237,7 +237,7 @@ public partial class U_MyPerformancePanel : UGUIContainer {
 			StartCoroutine (ShowAddEffect (NormalPanel.TCoinText, 0, mUserData.GMoney, true,false)); 
 			StartCoroutine (ShowAddEffect (NormalPanel.ExpText, 0, mUserData.ExpGain, true,false));
 
-			StartCoroutine (ShowAddRaito (NormalPanel.RankExp, mUserData.OldLevel, mUserData.Exp));
+			StartCoroutine (ShowAddRatio (NormalPanel.RankExp, mUserData.OldLevel, mUserData.Exp));
 		}
 	}
 
@@ -288,7 +288,7 @@ public partial class U_MyPerformancePanel : UGUIContainer {
     /// Every row after the first means one level gained. For example, two rows starting at level 5
     /// fill the bar at level 5, then reset it and fill it at level 6.
     /// </summary>
-    IEnumerator ShowAddRaito(Image slider,int level, int[,] expPair)
+    IEnumerator ShowAddRatio(Image slider,int level, int[,] expPair)
     {
 		int pairCount = expPair.GetLength (0);
 

@@ -106,7 +106,7 @@ public class U_NewResultComplete : UGUISingleton<U_NewResultComplete> {
 		if (mLootGameTutorialFinal) {
 			U_BattleTutorialManager.TutorialFinal ();
 		}
-		GoToGargae ();
+		GoToGarage ();
 		// The result screen object is destroyed as the scene transition starts.
 		Destroy (gameObject);
 	}
@@ -119,7 +119,7 @@ public class U_NewResultComplete : UGUISingleton<U_NewResultComplete> {
 		Instance.OpenTabContent(1);
 	}
 
-	private void GoToGargae()
+	private void GoToGarage()
 	{
         SceneMgr.LoadLevel ("Transition");
 	}

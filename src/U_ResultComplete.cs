@@ -307,7 +307,7 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>
             ShareBtn.onClick.AddListener(ShareBtn_Click);
         }
 
-        TweenPos_QuitBtn.TweenCompleted += TweenPos_UpgradeBtn_TweenCompleted;
+        TweenPos_QuitBtn.TweenCompleted += TweenPos_QuitBtn_TweenCompleted;
         TweenPos_BattleAgainBtn.TweenCompleted += TweenPos_BattleAgainBtn_TweenCompleted;
 
 
@@ -481,7 +481,7 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>
         }
     }
 
-    private void GoToGargae()
+    private void GoToGarage()
     {
         SceneMgr.LoadLevel("Transition");
     }
@@ -496,7 +496,7 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>
         }
     }
 
-    private void TweenPos_UpgradeBtn_TweenCompleted(TweenPlayableComponent sender)
+    private void TweenPos_QuitBtn_TweenCompleted(TweenPlayableComponent sender)
     {
         // Quit arrow only when a level-3 reward is pending, and never on the leave result.
         if (NewLevelUpUI.RewardData == null)
@@ -536,7 +536,7 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>
     {
         // Returns to the transition scene only on success.
         if (result == (int)Client.Cmd.CommandResultType.Success)
-            GoToGargae();
+            GoToGarage();
     }
 
     private void QuitBattleBtn_Click()
@@ -547,7 +547,7 @@ public class U_ResultComplete : UGUISingleton<U_ResultComplete>
         {
             U_BattleTutorialManager.TutorialFinal();
         }
-        GoToGargae();
+        GoToGarage();
         Destroy(gameObject);
     }
 

@@ -16,7 +16,7 @@ public class U_Result_DetailTeamName : MonoBehaviour
 
     private void Awake()
     {
-        m_ViewDetailBtn.onClick.AddListener(OnViewDetailClcik);
+        m_ViewDetailBtn.onClick.AddListener(OnViewDetailClick);
     }
 
     /// <summary>
@@ -47,7 +47,7 @@ public class U_Result_DetailTeamName : MonoBehaviour
     /// <summary>
     /// Opens the personal detail view only when RefreshName has found a player for this row.
     /// </summary>
-    private void OnViewDetailClcik()
+    private void OnViewDetailClick()
     {
         SoundMgr.ClickSound();
 

@@ -80,7 +80,7 @@ public class U_Result_StatsPanel : UGUIContainer
     {
         StartCoroutine(ShowAddEffect(m_Coin_Text, 0, mUserGameStat.GMoney, true));
         StartCoroutine(ShowAddEffect(m_Exp_Text, 0, mUserGameStat.ExpGain, true));
-        StartCoroutine(ShowAddRaito(m_RankBar, mUserGameStat.OldLevel, mUserGameStat.Exp));
+        StartCoroutine(ShowAddRatio(m_RankBar, mUserGameStat.OldLevel, mUserGameStat.Exp));
 
         uGUITools.SetActive(m_Bonus_Coin_Text, mUserGameStat.GBonusMoney > 0);
         // isActiveAndEnabled is checked right after SetActive, so these bonus counters run only if
@@ -217,7 +217,7 @@ public class U_Result_StatsPanel : UGUIContainer
     /// Each row of expPair is (exp reached, exp needed) for one level; every row after the first
     /// means one level gained and restarts the bar from empty.
     /// </summary>
-    IEnumerator ShowAddRaito(Image slider, int level, int[,] expPair)
+    IEnumerator ShowAddRatio(Image slider, int level, int[,] expPair)
     {
         int pairCount = expPair.GetLength(0);
         bool mShowLevelUp = false;
